@@ -1,0 +1,5 @@
+namespace OblaRo.Application.DTO
+{
+    public sealed record OdpowiedzTokenuLiveKitDto(string Token, string Url);
+
+}

@@ -1,0 +1,5 @@
+using OblaRo.Domain.Enumy;
+
+namespace OblaRo.Application.DTO;
+
+public sealed record DaneUzytkownikaDto(Guid Id, string Nick, RolaUzytkownika Rola);

@@ -1,0 +1,3 @@
+namespace OblaRo.Application.DTO;
+
+public sealed record SlotScenyDto(int NumerSlotu, string Nick);

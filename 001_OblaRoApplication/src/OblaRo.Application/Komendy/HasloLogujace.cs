@@ -1,0 +1,3 @@
+namespace OblaRo.Application.Komendy;
+
+public sealed record ZalogujKomenda(string Nick, string Haslo);

@@ -1,0 +1,3 @@
+using OblaRo.Domain.Enumy;
+namespace OblaRo.Application.Komendy;
+public sealed record ZmienUkladScenyKomenda(UkladSceny Uklad);

@@ -1,0 +1,7 @@
+using OblaRo.Domain.Enumy;
+
+namespace OblaRo.Application.Zapytania;
+
+public sealed record WygenerujTokenLiveKitZapytanie(
+    string Nick,
+    RolaUzytkownika Rola);

@@ -1,0 +1,3 @@
+namespace OblaRo.Application.Zapytania;
+
+public sealed record ZadanieTokenuWidzaZapytanie(string Nick);

@@ -1,0 +1,9 @@
+using OblaRo.Domain.Encje;
+
+namespace OblaRo.Application.Interfejsy;
+
+/// <summary>Generuje token JWT dla uwierzytelnionego użytkownika (łączy dane z Domain).</summary>
+public interface IGeneratorTokenowJwt
+{
+    (string token, DateTime completUtc) Wygeneruj(Uzytkownik uzytkownik);
+}
