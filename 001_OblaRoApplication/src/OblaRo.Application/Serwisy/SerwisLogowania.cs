@@ -67,7 +67,7 @@ public sealed class SerwisLogowania : ISerwisLogowania
         }
 
         var wynik = _uslugaHaszowaniaHasel.Weryfikuj(uzytkownik, uzytkownik.HasloHash, komenda.Haslo);
-        if (wynik == WynikWeryfikacjiHasla.Bledne)
+        if (wynik == WynikWeryfikacjiHasla.Niepoprawne)
         {
             uzytkownik.ZanotujNieudaneLogowanie(_maksymalnaLiczbaProb, _czasBlokady);
             await _jednostkaPracy.ZapiszZmianyAsync(token);

@@ -76,7 +76,7 @@ public sealed class SerwisMikrofonu : ISerwisMikrofonu
         _logger.LogInformation("Mikrofon przyznany uczestnikowi {UczestnikId} na {CzasSekundy}s przez hosta {HostNick}.",
             uczestnikId, czasSekundy, przyznalHostNick);
 
-        await _serwisAdministracjiLiveKit.UstawUprawnieniaMikrofonuAsync(uczestnik.LiveKitIdentity, _nazwaPokojuGlowna, mozeMowic: true, token);
+        await _serwisAdministracjiLiveKit.UstawUprawnieniaMikrofonuAsync(uczestnik.LiveKitIdentity, _nazwaPokojuGlowna, mikrofonWlaczony: true, token);
 
         var slot = await _repozytoriumSceny.ZnajdzPoUczestnikuAsync(wydarzenie.Id, uczestnikId, token);
         return WynikOperacji<StanMikrofonuDto>.Ok(new StanMikrofonuDto(
@@ -128,7 +128,7 @@ public sealed class SerwisMikrofonu : ISerwisMikrofonu
         await _jednostkaPracy.ZapiszZmianyAsync(token);
 
         if (uczestnik is not null)
-            await _serwisAdministracjiLiveKit.UstawUprawnieniaMikrofonuAsync(uczestnik.LiveKitIdentity, _nazwaPokojuGlowna, mozeMowic: false, token);
+            await _serwisAdministracjiLiveKit.UstawUprawnieniaMikrofonuAsync(uczestnik.LiveKitIdentity, _nazwaPokojuGlowna, mikrofonWlaczony: false, token);
 
         return new StanMikrofonuDto(slot?.NumerSlotu, uczestnik?.Nick, null);
     }

@@ -228,7 +228,7 @@ public sealed class SerwisSceny : ISerwisSceny
             return WynikOperacji<OdpowiedzTokenuLiveKitDto>.Niepowodzenie(blad!);
         }
 
-        if (uczestnik.Status != StatusUczestnikaOczekujacego.Zagrany)
+        if (uczestnik.Status != StatusUczestnikaOczekujacego.NaScenie)
         {
             _logger.LogInformation(
                 "Odmowa tokenu sceny -- uczestnik {UczestnikId} nie jest jeszcze wpuszczony na scene (status: {Status}).",
@@ -246,7 +246,7 @@ public sealed class SerwisSceny : ISerwisSceny
         string token2 = _serwisTokenowLiveKit.WygenerujToken(
             uczestnik.LiveKitIdentity,
             uczestnik.Nick,
-            RolaUzytkownika.Uczestnik,
+            RolaUzytkownika.Akceptujacy,
             _nazwaPokojuGlowna);
 
         _logger.LogInformation("Wydano token sceny glownej dla uczestnika {UczestnikId}.", uczestnik.Id);
@@ -268,7 +268,7 @@ public sealed class SerwisSceny : ISerwisSceny
         }
 
         WynikWeryfikacjiHasla wynik = _uslugaHaszowaniaSekretowSesji.Weryfikuj(uczestnik, uczestnik.SekretSesjiHash, sekret);
-        if (wynik == WynikWeryfikacjiHasla.Bledne)
+        if (wynik == WynikWeryfikacjiHasla.Niepoprawne)
         {
             _logger.LogInformation("Weryfikacja sekretu sesji nieudana -- bledny sekret dla uczestnika {UczestnikId}.", uczestnikId);
             return (null, "Nieprawidlowy identyfikator uczestnika lub sekret sesji.");

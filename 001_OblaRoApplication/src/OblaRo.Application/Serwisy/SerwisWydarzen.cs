@@ -31,7 +31,7 @@ public class SerwisWydarzen : ISerwisWydarzen
         Wydarzenie? wydarzenie = await _repozytorium.PobierzOstatnieAsync(token);
         if (wydarzenie is null)
         {
-            StanMuzykiDto pusta = new(null, null, null, null, null, 0, StanOdtwarzania.Zatrzymane, 0.9f);
+            StanMuzykiDto pusta = new(null, null, null, null, null, 0, StanOdtwarzania.Zatrzymany, 0.9f);
             StanMikrofonuDto pustyMikrofon = new(null, null, null);
             return new StatusWydarzeniaDto(false, null, UkladSceny.Slot1, new List<SlotScenyDto>(), pusta, pustyMikrofon);
         }

@@ -93,7 +93,7 @@ public class SerwisMuzykiTests
         var wynik = await _serwis.PobierzStanAsync();
 
         Assert.True(wynik.Sukces);
-        Assert.Equal(StanOdtwarzania.Zatrzymano, wynik.Dane!.Stan);
+        Assert.Equal(StanOdtwarzania.Zatrzymany, wynik.Dane!.Stan);
         Assert.Null(wynik.Dane.UtworId);
     }
 
@@ -230,7 +230,7 @@ public class SerwisMuzykiTests
 
         Assert.True(wynik.Sukces);
         Assert.Null(wynik.Dane!.UtworId);
-        Assert.Equal(StanOdtwarzania.Zatrzymano, wynik.Dane.Stan);
+        Assert.Equal(StanOdtwarzania.Zatrzymany, wynik.Dane.Stan);
     }
 
     [Fact]
@@ -247,7 +247,7 @@ public class SerwisMuzykiTests
 
         Assert.True(wynik.Sukces);
         Assert.Null(wynik.Dane!.UtworId);
-        Assert.Equal(StanOdtwarzania.Zatrzymano, wynik.Dane.Stan);
+        Assert.Equal(StanOdtwarzania.Zatrzymany, wynik.Dane.Stan);
     }
 
     [Fact]

@@ -1,7 +1,7 @@
 using Microsoft.EntityFrameworkCore;
 using OblaRo.Application.Interfejsy;
 using OblaRo.Domain.Encje;
-using OblaRo.Domain.Enumeracje;
+using OblaRo.Domain.Enumy;
 using OblaRo.Infrastructure.BazaDanych;
 
 namespace OblaRo.Infrastructure.Repozytoria;
@@ -17,7 +17,7 @@ public class RepozytoriumPoczekalni : IRepozytoriumPoczekalni
 
     public Task<List<UczestnikOczekujacy>> PobierzOczekujacychDlaWydarzeniaAsync(Guid wydarzenieId, CancellationToken token = default)
         => _kontekst.UczestnicyOczekujacy
-            .Where(u => u.WydarzenieId == wydarzenieId && u.Status == StatusKaraoke.Oczekujacy)
+            .Where(u => u.WydarzenieId == wydarzenieId && u.Status == StatusUczestnikaOczekujacego.Oczekuje)
             .OrderBy(u => u.DolaczylUtc)
             .ToListAsync(token);
 

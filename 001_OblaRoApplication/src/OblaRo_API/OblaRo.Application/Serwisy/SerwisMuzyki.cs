@@ -148,7 +148,7 @@ namespace OblaRo.Application.Serwisy
             Wydarzenie? wydarzenie = await _repozytoriumWydarzen.PobierzOstatnieAsync(token);
             if (wydarzenie is null)
             {
-                return WynikOperacji<StanMuzykiDto>.Ok(new StanMuzykiDto(null, null, null, null, null, 0, StanOdtwarzania.Zatrzymane, 0.9f));
+                return WynikOperacji<StanMuzykiDto>.Ok(new StanMuzykiDto(null, null, null, null, null, 0, StanOdtwarzania.Zatrzymany, 0.9f));
             }
 
             return WynikOperacji<StanMuzykiDto>.Ok(await BudowniczyStanuMuzyki.ZbudujAsync(wydarzenie, _repozytoriumUtworow, token));
@@ -156,9 +156,9 @@ namespace OblaRo.Application.Serwisy
 
         /// <inheritdoc />
         /// <remarks>Trzy tryby (US-013): z <paramref name="utworId"/> -- od razu odtwarza podany utwor od poczatku (musi istniec); bez niego
-        /// w stanie <see cref="StanOdtwarzania.Wstrzymane"/> -- wznowienie od miejsca zatrzymania; bez niego podczas odtwarzania -- stan bez zmian;
+        /// w stanie <see cref="StanOdtwarzania.Wstrzymany"/> -- wznowienie od miejsca zatrzymania; bez niego podczas odtwarzania -- stan bez zmian;
         /// w pozostalych stanach -- blad walidacji (nie ma czego odtworzyc).</remarks>
-        public async Task<WynikOperacji<StanMuzykiDto>> OdtworzAsync(Guid? utworId, CancellationToken token = default)
+        public async Task<WynikOperacji<StanMuzykiDto>> OdtworzAsync(Guid? utworId = null, CancellationToken token = default)
         {
             Wydarzenie? wydarzenie = await _repozytoriumWydarzen.PobierzOstatnieAsync(token);
             if (wydarzenie is null)
@@ -176,12 +176,12 @@ namespace OblaRo.Application.Serwisy
                 wydarzenie.OdtworzOd(podanyUtworId, 0);
                 _logger.LogInformation("Wydarzenie {WydarzenieId} przelaczylo odtwarzanie na utwor {UtworId}.", wydarzenie.Id, podanyUtworId);
             }
-            else if (wydarzenie.StanOdtwarzania == StanOdtwarzania.Wstrzymane)
+            else if (wydarzenie.StanOdtwarzania == StanOdtwarzania.Wstrzymany)
             {
                 wydarzenie.Wznow();
                 _logger.LogInformation("Wydarzenie {WydarzenieId} wznowilo odtwarzanie od pozycji {PozycjaMs}ms.", wydarzenie.Id, wydarzenie.PozycjaStartowaMs);
             }
-            else if (wydarzenie.StanOdtwarzania != StanOdtwarzania.Odtwarzane)
+            else if (wydarzenie.StanOdtwarzania != StanOdtwarzania.Odtwarza)
             {
                 return WynikOperacji<StanMuzykiDto>.Niepowodzenie("Brak utworu do odtworzenia -- podaj utworId albo najpierw dodaj utwor do playlisty.");
             }

@@ -79,9 +79,9 @@ namespace OblaRo.Application.Serwisy
 
             // Token podgladu poczekalni w roli goscia, wydawany kazdemu dolaczajacemu uczestnikowi.
             string tokenPodgladu = _serwisTokenowLiveKit.WygenerujToken(
-                tozsamosc: uczestnik.LiveKitIdentity,
+                identity: uczestnik.LiveKitIdentity,
                 nazwaWyswietlana: uczestnik.Nick,
-                rola: RolaUzytkownika.Guest,
+                rola: RolaUzytkownika.Gosc,
                 nazwaPokoju: _nazwaPokojuPoczekalnia);
 
             _logger.LogInformation("Uczestnik {UczestnikId} dolaczyl do poczekalni wydarzenia {WydarzenieId}.", uczestnik.Id, wydarzenie.Id);
@@ -144,7 +144,7 @@ namespace OblaRo.Application.Serwisy
             }
 
             string token = _serwisTokenowLiveKit.WygenerujToken(
-                tozsamosc: nickHosta,
+                identity: nickHosta,
                 nazwaWyswietlana: nickHosta,
                 rola: RolaUzytkownika.Host,
                 nazwaPokoju: _nazwaPokojuPoczekalnia);

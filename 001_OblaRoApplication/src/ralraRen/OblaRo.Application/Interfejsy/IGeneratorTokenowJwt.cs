@@ -5,5 +5,5 @@ namespace OblaRo.Application.Interfejsy;
 /// <summary>Generuje token JWT dla uwierzytelnionego użytkownika (łączy dane z Domain).</summary>
 public interface IGeneratorTokenowJwt
 {
-    (string token, DateTime completUtc) Wygeneruj(Uzytkownik uzytkownik);
+    (string Token, DateTime WygasaUtc) Wygeneruj(Uzytkownik uzytkownik);
 }

@@ -287,7 +287,7 @@ public class SerwisMikrofonuTests
 
         public Task<List<UczestnikOczekujacy>> PobierzOczekujacychDlaWydarzeniaAsync(Guid wydarzenieId, CancellationToken token = default) =>
             Task.FromResult(_uczestnicy
-                .Where(u => u.WydarzenieId == wydarzenieId && u.Status == Domain.Enumy.StatusUczestnikaOczekujacego.Oczekujacy)
+                .Where(u => u.WydarzenieId == wydarzenieId && u.Status == Domain.Enumy.StatusUczestnikaOczekujacego.Oczekuje)
                 .ToList());
 
         public void Dodaj(UczestnikOczekujacy uczestnik) => _uczestnicy.Add(uczestnik);

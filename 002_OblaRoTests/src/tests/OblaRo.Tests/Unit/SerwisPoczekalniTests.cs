@@ -59,7 +59,7 @@ public class SerwisPoczekalniTests
         var zapisany = Assert.Single(_repozytoriumPoczekalni.Uczestnicy);
         Assert.NotNull(zapisany.SekretSesjiHash);
         Assert.NotEqual(sekret, zapisany.SekretSesjiHash); // w bazie wyłącznie odcisk, nie jawny tekst
-        Assert.Equal(WynikWeryfikacjiHasla.Zgodny, _uslugaHaszowaniaSekretowSesji.Weryfikuj(zapisany, zapisany.SekretSesjiHash, sekret));
+        Assert.Equal(WynikWeryfikacjiHasla.Poprawne, _uslugaHaszowaniaSekretowSesji.Weryfikuj(zapisany, zapisany.SekretSesjiHash, sekret));
     }
 
     // Każde dołączenie dostaje własny sekret, a nie współdzielony literał.

@@ -34,7 +34,7 @@ public class GeneratorTokenowJwt : IGeneratorTokenowJwt
     }
 
     /// <inheritdoc />
-    public (string Token, DateTime WaznyDoUtc) Wygeneruj(Uzytkownik uzytkownik)
+    public (string Token, DateTime WygasaUtc) Wygeneruj(Uzytkownik uzytkownik)
     {
         var wygasa = DateTime.UtcNow.AddMinutes(_ustawienia.CzasZyciaMinuty);
         var claims = new[]

@@ -22,9 +22,9 @@ public class UslugaHaszowaniaHasel : IUslugaHaszowaniaHasel
     public WynikWeryfikacjiHasla Weryfikuj(Uzytkownik uzytkownik, string hasloHash, string hasloJawne) =>
         _hasher.VerifyHashedPassword(uzytkownik, hasloHash, hasloJawne) switch
         {
-            PasswordVerificationResult.Failed => WynikWeryfikacjiHasla.Niepowodzenie,
-            PasswordVerificationResult.Success => WynikWeryfikacjiHasla.Powodzenie,
-            PasswordVerificationResult.SuccessRehashNeeded => WynikWeryfikacjiHasla.PowodzenieRehashNeeded,
-            _ => WynikWeryfikacjiHasla.Niepowodzenie,
+            PasswordVerificationResult.Failed => WynikWeryfikacjiHasla.Niepoprawne,
+            PasswordVerificationResult.Success => WynikWeryfikacjiHasla.Poprawne,
+            PasswordVerificationResult.SuccessRehashNeeded => WynikWeryfikacjiHasla.PoprawneWymagaRehaszowania,
+            _ => WynikWeryfikacjiHasla.Niepoprawne,
         };
 }

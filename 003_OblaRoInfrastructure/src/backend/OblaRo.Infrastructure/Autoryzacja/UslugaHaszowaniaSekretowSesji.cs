@@ -26,10 +26,10 @@ public class UslugaHaszowaniaSekretowSesji : IUslugaHaszowaniaSekretowSesji
     public WynikWeryfikacjiHasla Weryfikuj(UczestnikOczekujacy uczestnik, string sekretHash, string sekretJawny) =>
         _hasher.VerifyHashedPassword(uczestnik, sekretHash, sekretJawny) switch
         {
-            PasswordVerificationResult.Failed => WynikWeryfikacjiHasla.Niepowodzenie,
-            PasswordVerificationResult.Success => WynikWeryfikacjiHasla.Powodzenie,
-            PasswordVerificationResult.SuccessRehashNeeded => WynikWeryfikacjiHasla.PowodzenieRehashNeeded,
-            _ => WynikWeryfikacjiHasla.Niepowodzenie,
+            PasswordVerificationResult.Failed => WynikWeryfikacjiHasla.Niepoprawne,
+            PasswordVerificationResult.Success => WynikWeryfikacjiHasla.Poprawne,
+            PasswordVerificationResult.SuccessRehashNeeded => WynikWeryfikacjiHasla.PoprawneWymagaRehaszowania,
+            _ => WynikWeryfikacjiHasla.Niepoprawne,
         };
 
     private static string ZakodujBase64Url(byte[] bajty) =>

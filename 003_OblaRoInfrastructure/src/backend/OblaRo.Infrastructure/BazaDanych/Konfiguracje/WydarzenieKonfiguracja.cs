@@ -21,13 +21,13 @@ public class WydarzenieKonfiguracja : IEntityTypeConfiguration<Wydarzenie>
         budowniczy.Property(w => w.Status).IsRequired().HasConversion<string>().HasMaxLength(16);
         budowniczy.Property(w => w.UtworzoneUtc).IsRequired();
 
-        budowniczy.Property(w => w.UkladSceny).IsRequired().HasConversion<string>().HasMaxLength(16)
-            .HasDefaultValue(UkladSceny.Karaoke);
+        budowniczy.Property(w => w.UkladSceny).IsRequired().HasConversion<string>().HasMaxLength(32)
+            .HasDefaultValue(UkladSceny.Grid4);
         budowniczy.Property(w => w.UtworId);
         budowniczy.Property(w => w.CzasStartuUtc);
         budowniczy.Property(w => w.PozycjaStartowaMs).IsRequired().HasDefaultValue(0);
         budowniczy.Property(w => w.StanOdtwarzania).IsRequired().HasConversion<string>().HasMaxLength(16)
-            .HasDefaultValue(StanOdtwarzania.Oczekiwanie);
+            .HasDefaultValue(StanOdtwarzania.Zatrzymany);
         budowniczy.Property(w => w.GlosnoscMaster).IsRequired().HasDefaultValue(0.9f);
 
         budowniczy.Property(w => w.AktywnyMikrofonUczestnikId);

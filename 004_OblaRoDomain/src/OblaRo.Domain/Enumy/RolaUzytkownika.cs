@@ -1,0 +1,10 @@
+namespace OblaRo.Domain.Enumy;
+
+public enum RolaUzytkownika
+{
+    Host,
+    Gosc,
+    Akceptujacy,
+    Sluchajacy,
+    Uczen
+}

@@ -1,0 +1,8 @@
+namespace OblaRo.Domain.Enumy;
+
+public enum StanOdtwarzania
+{
+    Zatrzymany,
+    Odtwarza,
+    Wstrzymany
+}

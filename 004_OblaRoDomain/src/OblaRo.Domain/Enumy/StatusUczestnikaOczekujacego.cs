@@ -1,0 +1,9 @@
+namespace OblaRo.Domain.Enumy;
+
+public enum StatusUczestnikaOczekujacego
+{
+    Oczekuje,
+    NaScenie,
+    Odrzucony,
+    Zbanowany
+}

@@ -1,0 +1,7 @@
+namespace OblaRo.Domain.Enumy;
+
+public enum StatusWydarzenia
+{
+    Offline,
+    Live
+}
