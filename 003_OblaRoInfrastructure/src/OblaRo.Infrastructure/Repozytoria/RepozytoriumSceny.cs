@@ -26,11 +26,11 @@ public class RepozytoriumSceny : IRepozytoriumSceny
     public Task<List<SlotScenyDto>> PobierzZajeteZNickamiAsync(Guid wydarzenieId, CancellationToken token = default)
         => _kontekst.SlotySceny
             .Where(s => s.WydarzenieId == wydarzenieId && s.UczestnikOczekujacyId != null)
+            .OrderBy(s => s.NumerSlotu)
             .Join(_kontekst.UczestnicyOczekujacy,
                 slot => slot.UczestnikOczekujacyId,
                 uczestnik => uczestnik.Id,
                 (slot, uczestnik) => new SlotScenyDto(slot.NumerSlotu, uczestnik.Nick))
-            .OrderBy(s => s.NumerSlotu)
             .ToListAsync(token);
 
     public void Dodaj(SlotSceny slot) => _kontekst.SlotySceny.Add(slot);

@@ -334,7 +334,7 @@ namespace OblaRo.Infrastructure.BazaDanych.Migracje
                         .IsRequired()
                         .ValueGeneratedOnAdd()
                         .HasMaxLength(16)
-                        .HasDefaultValue("Zatrzymana")
+                        .HasDefaultValue("Zatrzymany")
                         .HasColumnType("character varying(16)");
 
                     b.Property<string>("Status")
@@ -345,9 +345,9 @@ namespace OblaRo.Infrastructure.BazaDanych.Migracje
                     b.Property<string>("UkladSceny")
                         .IsRequired()
                         .ValueGeneratedOnAdd()
-                        .HasMaxLength(16)
+                        .HasMaxLength(32)
                         .HasDefaultValue("Grid4")
-                        .HasColumnType("character varying(16)");
+                        .HasColumnType("character varying(32)");
 
                     b.Property<Guid?>("UtworId")
                         .HasColumnType("uuid");

@@ -1,0 +1,57 @@
+using System.Net.Http.Json;
+using System.Text.Json;
+using Microsoft.AspNetCore.Mvc.Testing;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging.Abstractions;
+using OblaRo.Application.Interfejsy;
+using OblaRo.Infrastructure.BazaDanych;
+
+namespace OblaRo.Tests.Integration;
+
+// Program z wlasnym okablowaniem; podmieniona jest tylko baza (in-memory), konto hosta zasiewa SeedDanych.
+public sealed class FabrykaApi : WebApplicationFactory<Program>
+{
+    private const string HasloHosta = "HasloHosta1!";
+    private readonly string _baza = $"Api-{Guid.NewGuid()}";
+
+    protected override void ConfigureWebHost(IWebHostBuilder builder)
+    {
+        builder.UseEnvironment("Testing");
+        builder.ConfigureAppConfiguration((_, konfiguracja) => konfiguracja.AddInMemoryCollection(new Dictionary<string, string?>
+        {
+            ["Jwt:Sekret"] = new string('j', 32),
+            ["LiveKit:Url"] = "ws://localhost:1",
+            ["LiveKit:ApiKey"] = "klucz",
+            ["LiveKit:ApiSecret"] = new string('l', 32),
+            ["KontoHostaDev:Nick"] = "host",
+            ["KontoHostaDev:Haslo"] = HasloHosta
+        }));
+        builder.ConfigureServices(uslugi =>
+        {
+            uslugi.Remove(uslugi.Single(s => s.ServiceType == typeof(DbContextOptions<KontekstBazyDanych>)));
+            uslugi.AddDbContext<KontekstBazyDanych>(opcje => opcje.UseInMemoryDatabase(_baza));
+        });
+    }
+
+    public async Task<HttpClient> ZalogujHostaAsync(string haslo = HasloHosta)
+    {
+        using (var zakres = Services.CreateScope())
+        {
+            var sp = zakres.ServiceProvider;
+            await SeedDanych.SeedujKontoHostaDevAsync(sp.GetRequiredService<KontekstBazyDanych>(),
+                sp.GetRequiredService<IUslugaHaszowaniaHasel>(), sp.GetRequiredService<IConfiguration>(), NullLogger.Instance);
+        }
+
+        var klient = CreateClient();
+        var odpowiedz = await klient.PostAsJsonAsync("/api/auth/logowanie", new { nick = "host", haslo });
+        return odpowiedz.IsSuccessStatusCode ? klient : throw new HttpRequestException(await odpowiedz.Content.ReadAsStringAsync());
+    }
+
+    public static async Task<string> UtworzWydarzenieAsync(HttpClient host)
+    {
+        var odpowiedz = await host.PostAsJsonAsync("/api/host/wydarzenia", new { nazwa = "Impreza testowa" });
+        return (await odpowiedz.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("id").GetString()!;
+    }
+}

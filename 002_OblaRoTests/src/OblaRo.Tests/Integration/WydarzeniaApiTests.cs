@@ -1,0 +1,39 @@
+using System.Net;
+using System.Net.Http.Json;
+using System.Text.Json;
+
+namespace OblaRo.Tests.Integration;
+
+public class WydarzeniaApiTests : IClassFixture<FabrykaApi>
+{
+    private readonly FabrykaApi _fabryka;
+
+    public WydarzeniaApiTests(FabrykaApi fabryka) => _fabryka = fabryka;
+
+    [Fact]
+    public async Task Logowanie_ZleHasloOdrzucone_PoprawneOtwieraTrasyHosta()
+    {
+        var odmowa = await Assert.ThrowsAsync<HttpRequestException>(() => _fabryka.ZalogujHostaAsync("zle-haslo"));
+        Assert.Contains("Nieprawidlowy nick lub haslo", odmowa.Message);
+
+        var host = await _fabryka.ZalogujHostaAsync();
+
+        Assert.Equal(HttpStatusCode.OK, (await host.GetAsync("/api/host/diagnostyka")).StatusCode);
+    }
+
+    [Fact]
+    public async Task Wydarzenie_UtworzStartujStatusLiveZatrzymaj()
+    {
+        var host = await _fabryka.ZalogujHostaAsync();
+        var id = await FabrykaApi.UtworzWydarzenieAsync(host);
+
+        (await host.PostAsync($"/api/host/wydarzenia/{id}/start", null)).EnsureSuccessStatusCode();
+        var status = await host.GetFromJsonAsync<JsonElement>("/api/wydarzenie/status");
+        Assert.True(status.GetProperty("live").GetBoolean());
+        Assert.Equal("Impreza testowa", status.GetProperty("nazwa").GetString());
+
+        (await host.PostAsync($"/api/host/wydarzenia/{id}/stop", null)).EnsureSuccessStatusCode();
+        status = await host.GetFromJsonAsync<JsonElement>("/api/wydarzenie/status");
+        Assert.False(status.GetProperty("live").GetBoolean());
+    }
+}
