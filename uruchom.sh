@@ -1,6 +1,7 @@
 #!/usr/bin/env bash
-# Uruchamia OblaRo na tej maszynie: PostgreSQL z Debiana na 127.0.0.1 i API (Development) na http://127.0.0.1:5080.
-# Logi API: konsola oraz 005_OblaRoApi/src/OblaRo.Api/logs/. Zatrzymanie: Ctrl+C.
+# Uruchamia OblaRo na tej maszynie: PostgreSQL z Debiana na 127.0.0.1, zastepczy serwer LiveKit (stubs/LiveKit)
+# na http://127.0.0.1:7880 i API (Development) na http://127.0.0.1:5080.
+# Logi API: konsola oraz 005_OblaRoApi/src/OblaRo.Api/logs/; logi LiveKit: logs/livekit-stub.log. Zatrzymanie: Ctrl+C.
 set -euo pipefail
 cd "$(dirname "$0")"
 
@@ -14,4 +15,9 @@ psql_admin() { su postgres -c "psql -tAc \"$1\""; }
 [ "$(psql_admin "SELECT 1 FROM pg_roles WHERE rolname='oblaro'")" = 1 ] || psql_admin "CREATE ROLE oblaro LOGIN PASSWORD 'oblaro-dev'"
 [ "$(psql_admin "SELECT 1 FROM pg_database WHERE datname='oblaro'")" = 1 ] || psql_admin "CREATE DATABASE oblaro OWNER oblaro"
 
-ASPNETCORE_ENVIRONMENT=Development exec dotnet run --project 005_OblaRoApi/src/OblaRo.Api --urls http://127.0.0.1:5080
+mkdir -p logs
+dotnet run --project stubs/LiveKit --urls http://127.0.0.1:7880 > logs/livekit-stub.log 2>&1 &
+PID_LIVEKIT=$!
+trap 'kill $PID_LIVEKIT 2>/dev/null || true' EXIT
+
+ASPNETCORE_ENVIRONMENT=Development dotnet run --project 005_OblaRoApi/src/OblaRo.Api --urls http://127.0.0.1:5080
