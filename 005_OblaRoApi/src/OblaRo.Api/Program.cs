@@ -82,7 +82,9 @@ builder.Services.AddOptions<JwtBearerOptions>(JwtBearerDefaults.AuthenticationSc
     });
 builder.Services.AddAuthorization();
 
-builder.Services.AddControllers().AddJsonOptions(opcje => opcje.JsonSerializerOptions.Converters.Add(new JsonStringEnumConverter()));
+// Reguly danych wejsciowych sprawdzaja serwisy i encje; ich bledy wracaja jako 400 z polem "blad".
+builder.Services.AddControllers(opcje => opcje.SuppressImplicitRequiredAttributeForNonNullableReferenceTypes = true)
+    .AddJsonOptions(opcje => opcje.JsonSerializerOptions.Converters.Add(new JsonStringEnumConverter()));
 builder.Services.AddSignalR();
 
 var app = builder.Build();
