@@ -8,10 +8,10 @@ internal static class RegulyEncji
     public static string WymaganyTekst(string? wartosc, int maksymalnaDlugosc, string nazwa)
     {
         if (string.IsNullOrWhiteSpace(wartosc))
-            throw new NieprawidlowyStanEncjiWyjatek($"{nazwa} jest wymagany.");
+            throw new NieprawidlowyStanEncjiWyjatek($"Pole {nazwa} jest wymagane.");
         var przyciety = wartosc.Trim();
         if (przyciety.Length > maksymalnaDlugosc)
-            throw new NieprawidlowyStanEncjiWyjatek($"{nazwa} moze miec maksymalnie {maksymalnaDlugosc} znakow.");
+            throw new NieprawidlowyStanEncjiWyjatek($"Pole {nazwa} moze miec maksymalnie {maksymalnaDlugosc} znakow.");
         return przyciety;
     }
 
