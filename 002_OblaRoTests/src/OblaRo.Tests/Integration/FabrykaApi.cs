@@ -1,3 +1,4 @@
+using System.Net;
 using System.Net.Http.Json;
 using System.Text.Json;
 using Microsoft.AspNetCore.Mvc.Testing;
@@ -47,6 +48,19 @@ public sealed class FabrykaApi : WebApplicationFactory<Program>
         var klient = CreateClient();
         var odpowiedz = await klient.PostAsJsonAsync("/api/auth/logowanie", new { nick = "host", haslo });
         return odpowiedz.IsSuccessStatusCode ? klient : throw new HttpRequestException(await odpowiedz.Content.ReadAsStringAsync());
+    }
+
+    public async Task<HttpClient> HostZWydarzeniemAsync()
+    {
+        var host = await ZalogujHostaAsync();
+        await UtworzWydarzenieAsync(host);
+        return host;
+    }
+
+    public static async Task<JsonElement> Json(HttpResponseMessage odpowiedz)
+    {
+        Assert.Equal(HttpStatusCode.OK, odpowiedz.StatusCode);
+        return await odpowiedz.Content.ReadFromJsonAsync<JsonElement>();
     }
 
     public static async Task<string> UtworzWydarzenieAsync(HttpClient host)

@@ -1,6 +1,7 @@
 using System.Net;
 using System.Net.Http.Json;
 using System.Text.Json;
+using static OblaRo.Tests.Integration.FabrykaApi;
 
 namespace OblaRo.Tests.Integration;
 
@@ -9,19 +10,6 @@ public class MuzykaCzatApiTests : IClassFixture<FabrykaApi>
     private readonly FabrykaApi _fabryka;
 
     public MuzykaCzatApiTests(FabrykaApi fabryka) => _fabryka = fabryka;
-
-    private static async Task<JsonElement> Json(HttpResponseMessage odpowiedz)
-    {
-        Assert.Equal(HttpStatusCode.OK, odpowiedz.StatusCode);
-        return await odpowiedz.Content.ReadFromJsonAsync<JsonElement>();
-    }
-
-    private async Task<HttpClient> HostZWydarzeniemAsync()
-    {
-        var host = await _fabryka.ZalogujHostaAsync();
-        await FabrykaApi.UtworzWydarzenieAsync(host);
-        return host;
-    }
 
     private static async Task<string> DodajNaPlaylisteAsync(HttpClient host, string tytul)
     {
@@ -35,7 +23,7 @@ public class MuzykaCzatApiTests : IClassFixture<FabrykaApi>
     [Fact]
     public async Task Playlista_HostDodajeUtwory_ListaJestWKolejnosciDodania()
     {
-        var host = await HostZWydarzeniemAsync();
+        var host = await _fabryka.HostZWydarzeniemAsync();
         await DodajNaPlaylisteAsync(host, "Pierwszy");
         await DodajNaPlaylisteAsync(host, "Drugi");
 
@@ -47,7 +35,7 @@ public class MuzykaCzatApiTests : IClassFixture<FabrykaApi>
     [Fact]
     public async Task Odtwarzanie_HostSteruje_StanPublicznyNadaza_GlosnoscPozaZakresemOdrzucona()
     {
-        var host = await HostZWydarzeniemAsync();
+        var host = await _fabryka.HostZWydarzeniemAsync();
         var pierwszy = await DodajNaPlaylisteAsync(host, "A");
         var drugi = await DodajNaPlaylisteAsync(host, "B");
         async Task<JsonElement> Stan() => await Json(await _fabryka.CreateClient().GetAsync("/api/muzyka/stan"));
@@ -68,7 +56,7 @@ public class MuzykaCzatApiTests : IClassFixture<FabrykaApi>
     [Fact]
     public async Task Czat_GoscWysylaWiadomoscWidocznaWHistorii_PustaOdrzucona()
     {
-        await HostZWydarzeniemAsync();
+        await _fabryka.HostZWydarzeniemAsync();
         var gosc = _fabryka.CreateClient();
         var id = (await Json(await gosc.PostAsJsonAsync("/api/czat/dolacz", new { nick = "Ala" }))).GetProperty("uczestnikCzatuId").GetString();
 
@@ -84,7 +72,7 @@ public class MuzykaCzatApiTests : IClassFixture<FabrykaApi>
     [Fact]
     public async Task Moderacja_HostWidziNadawceUsuwaWyciszaOdciszaIBanuje()
     {
-        var host = await HostZWydarzeniemAsync();
+        var host = await _fabryka.HostZWydarzeniemAsync();
         var gosc = _fabryka.CreateClient();
         var id = (await Json(await gosc.PostAsJsonAsync("/api/czat/dolacz", new { nick = "Bartek" }))).GetProperty("uczestnikCzatuId").GetString();
         Task<HttpResponseMessage> Wyslij() => gosc.PostAsJsonAsync("/api/czat/wiadomosci", new { uczestnikCzatuId = id, tresc = "Hej" });

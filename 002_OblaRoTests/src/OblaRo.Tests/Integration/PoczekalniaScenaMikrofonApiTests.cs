@@ -1,6 +1,7 @@
 using System.Net;
 using System.Net.Http.Json;
 using System.Text.Json;
+using static OblaRo.Tests.Integration.FabrykaApi;
 using Microsoft.AspNetCore.Http.Connections;
 using Microsoft.AspNetCore.SignalR.Client;
 
@@ -12,29 +13,16 @@ public class PoczekalniaScenaMikrofonApiTests : IClassFixture<FabrykaApi>
 
     public PoczekalniaScenaMikrofonApiTests(FabrykaApi fabryka) => _fabryka = fabryka;
 
-    private static async Task<JsonElement> Json(HttpResponseMessage odpowiedz)
-    {
-        Assert.Equal(HttpStatusCode.OK, odpowiedz.StatusCode);
-        return await odpowiedz.Content.ReadFromJsonAsync<JsonElement>();
-    }
-
     private async Task<(string Id, string Sekret)> DolaczAsync(string nick)
     {
         var gosc = await Json(await _fabryka.CreateClient().PostAsJsonAsync("/api/poczekalnia/dolacz", new { nick }));
         return (gosc.GetProperty("uczestnikId").GetString()!, gosc.GetProperty("sekretSesji").GetString()!);
     }
 
-    private async Task<HttpClient> HostZWydarzeniemAsync()
-    {
-        var host = await _fabryka.ZalogujHostaAsync();
-        await FabrykaApi.UtworzWydarzenieAsync(host);
-        return host;
-    }
-
     [Fact]
     public async Task Poczekalnia_GoscDolacza_HostWidziGoOczekujacego()
     {
-        var host = await HostZWydarzeniemAsync();
+        var host = await _fabryka.HostZWydarzeniemAsync();
         var (id, _) = await DolaczAsync("Ala");
 
         var gosc = Assert.Single((await Json(await host.GetAsync("/api/host/poczekalnia"))).EnumerateArray());
@@ -45,7 +33,7 @@ public class PoczekalniaScenaMikrofonApiTests : IClassFixture<FabrykaApi>
     [Fact]
     public async Task Poczekalnia_HostOdrzucaIBanuje_GosciZnikajaZListy()
     {
-        var host = await HostZWydarzeniemAsync();
+        var host = await _fabryka.HostZWydarzeniemAsync();
         var (ala, _) = await DolaczAsync("Ala");
         var (bartek, _) = await DolaczAsync("Bartek");
 
@@ -58,7 +46,7 @@ public class PoczekalniaScenaMikrofonApiTests : IClassFixture<FabrykaApi>
     [Fact]
     public async Task Scena_PoPrzypisaniuSlotu_StatusNaScenieITokenSceny_ZlySekretOdrzucony()
     {
-        var host = await HostZWydarzeniemAsync();
+        var host = await _fabryka.HostZWydarzeniemAsync();
         var (id, sekret) = await DolaczAsync("Ala");
         await Json(await host.PostAsJsonAsync("/api/host/scena/sloty/1", new { uczestnikId = id }));
 
@@ -76,7 +64,7 @@ public class PoczekalniaScenaMikrofonApiTests : IClassFixture<FabrykaApi>
     [Fact]
     public async Task Mikrofon_PrzyznanyWidacWStanie_PoCzasieHubDostajeMikrofonOdebrany()
     {
-        var host = await HostZWydarzeniemAsync();
+        var host = await _fabryka.HostZWydarzeniemAsync();
         var (id, _) = await DolaczAsync("Ala");
         await Json(await host.PostAsJsonAsync("/api/host/scena/sloty/2", new { uczestnikId = id }));
         var odebrany = new TaskCompletionSource<JsonElement>();
