@@ -101,6 +101,10 @@ app.Use(async (kontekst, dalej) =>
 
 if (!app.Environment.IsEnvironment("Testing"))
 {
+    // Generatory tokenow sprawdzaja sekrety w konstruktorach: bledna konfiguracja zatrzymuje start, nie pierwsze logowanie.
+    app.Services.GetRequiredService<IGeneratorTokenowJwt>();
+    app.Services.GetRequiredService<ISerwisTokenowLiveKit>();
+
     using var zakres = app.Services.CreateScope();
     var kontekst = zakres.ServiceProvider.GetRequiredService<KontekstBazyDanych>();
     await kontekst.Database.MigrateAsync();
