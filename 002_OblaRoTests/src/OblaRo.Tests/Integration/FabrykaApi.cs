@@ -1,7 +1,9 @@
 using System.Net;
 using System.Net.Http.Json;
 using System.Text.Json;
+using Microsoft.AspNetCore.Http.Connections;
 using Microsoft.AspNetCore.Mvc.Testing;
+using Microsoft.AspNetCore.SignalR.Client;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
@@ -14,7 +16,7 @@ namespace OblaRo.Tests.Integration;
 // Program z wlasnym okablowaniem; podmieniona jest tylko baza (in-memory), konto hosta zasiewa SeedDanych.
 public sealed class FabrykaApi : WebApplicationFactory<Program>
 {
-    private const string HasloHosta = "HasloHosta1!";
+    public const string HasloHosta = "HasloHosta1!";
     private readonly string _baza = $"Api-{Guid.NewGuid()}";
 
     protected override void ConfigureWebHost(IWebHostBuilder builder)
@@ -56,6 +58,15 @@ public sealed class FabrykaApi : WebApplicationFactory<Program>
         await UtworzWydarzenieAsync(host);
         return host;
     }
+
+    public HubConnection PolaczHub(string? ciastko = null) => new HubConnectionBuilder()
+        .WithUrl("http://localhost/hub/impreza", opcje =>
+        {
+            opcje.HttpMessageHandlerFactory = _ => Server.CreateHandler();
+            opcje.Transports = HttpTransportType.LongPolling;
+            if (ciastko is not null) opcje.Headers["Cookie"] = ciastko;
+        })
+        .Build();
 
     public static async Task<JsonElement> Json(HttpResponseMessage odpowiedz)
     {

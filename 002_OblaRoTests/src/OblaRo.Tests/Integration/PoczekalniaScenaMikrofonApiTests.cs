@@ -2,7 +2,6 @@ using System.Net;
 using System.Net.Http.Json;
 using System.Text.Json;
 using static OblaRo.Tests.Integration.FabrykaApi;
-using Microsoft.AspNetCore.Http.Connections;
 using Microsoft.AspNetCore.SignalR.Client;
 
 namespace OblaRo.Tests.Integration;
@@ -68,13 +67,7 @@ public class PoczekalniaScenaMikrofonApiTests : IClassFixture<FabrykaApi>
         var (id, _) = await DolaczAsync("Ala");
         await Json(await host.PostAsJsonAsync("/api/host/scena/sloty/2", new { uczestnikId = id }));
         var odebrany = new TaskCompletionSource<JsonElement>();
-        await using var hub = new HubConnectionBuilder()
-            .WithUrl("http://localhost/hub/impreza", opcje =>
-            {
-                opcje.HttpMessageHandlerFactory = _ => _fabryka.Server.CreateHandler();
-                opcje.Transports = HttpTransportType.LongPolling;
-            })
-            .Build();
+        await using var hub = _fabryka.PolaczHub();
         hub.On<JsonElement>("MikrofonOdebrany", stan => odebrany.TrySetResult(stan));
         await hub.StartAsync();
 

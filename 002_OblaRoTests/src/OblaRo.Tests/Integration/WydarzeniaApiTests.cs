@@ -1,6 +1,8 @@
 using System.Net;
 using System.Net.Http.Json;
 using System.Text.Json;
+using Microsoft.AspNetCore.SignalR.Client;
+using OblaRo.Api.Controllers;
 
 namespace OblaRo.Tests.Integration;
 
@@ -35,5 +37,19 @@ public class WydarzeniaApiTests : IClassFixture<FabrykaApi>
         (await host.PostAsync($"/api/host/wydarzenia/{id}/stop", null)).EnsureSuccessStatusCode();
         status = await host.GetFromJsonAsync<JsonElement>("/api/wydarzenie/status");
         Assert.False(status.GetProperty("live").GetBoolean());
+    }
+
+    [Fact]
+    public async Task Hub_ZalogowanyHostDolaczaDoGrupyHosta_DiagnostykaGoLiczy()
+    {
+        var host = await _fabryka.ZalogujHostaAsync();
+        var logowanie = await FabrykaApi.Json(await host.PostAsJsonAsync("/api/auth/logowanie", new { nick = "host", haslo = FabrykaApi.HasloHosta }));
+        await using var hub = _fabryka.PolaczHub($"{LogowanieController.NazwaCiasteczka}={logowanie.GetProperty("token").GetString()}");
+        await hub.StartAsync();
+
+        await hub.InvokeAsync("DolaczDoGrupyHosta");
+
+        var diagnostyka = await FabrykaApi.Json(await host.GetAsync("/api/host/diagnostyka"));
+        Assert.Equal(1, diagnostyka.GetProperty("polaczeniaSignalR").GetProperty("host").GetInt32());
     }
 }
