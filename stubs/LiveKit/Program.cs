@@ -42,7 +42,7 @@ app.MapPost("/twirp/livekit.RoomService/UpdateParticipant", async (HttpRequest z
     app.Logger.LogInformation("UpdateParticipant pokoj={Pokoj} identity={Identity} canPublishSources={Zrodla}",
         pokoj, identity, uprawnienie.GetProperty("canPublishSources").GetRawText());
 
-    return Results.Json(new { identity, permission = uprawnienia[(pokoj, identity)] });
+    return Results.Json(new { identity, permission = uprawnienie });
 });
 
 app.Run();

@@ -76,7 +76,7 @@ public sealed class FabrykaApi : WebApplicationFactory<Program>
 
     public static async Task<string> UtworzWydarzenieAsync(HttpClient host)
     {
-        var odpowiedz = await host.PostAsJsonAsync("/api/host/wydarzenia", new { nazwa = "Impreza testowa" });
-        return (await odpowiedz.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("id").GetString()!;
+        var wydarzenie = await Json(await host.PostAsJsonAsync("/api/host/wydarzenia", new { nazwa = "Impreza testowa" }));
+        return wydarzenie.GetProperty("id").GetString()!;
     }
 }

@@ -1,3 +1,5 @@
+using OblaRo.Domain.Wyjatki;
+
 namespace OblaRo.Domain.Encje;
 
 public class PozycjaPlaylisty
@@ -12,7 +14,7 @@ public class PozycjaPlaylisty
     public static PozycjaPlaylisty Utworz(Guid wydarzenieId, Guid utworId, int kolejnosc)
     {
         if (kolejnosc < 0)
-            throw new Wyjatki.NieprawidlowyStanEncjiWyjatek("Kolejnosc nie moze byc ujemna.");
+            throw new NieprawidlowyStanEncjiWyjatek("Kolejnosc nie moze byc ujemna.");
         return new PozycjaPlaylisty
         {
             Id = Guid.NewGuid(),

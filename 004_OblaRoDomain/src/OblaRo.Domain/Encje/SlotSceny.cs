@@ -1,3 +1,5 @@
+using OblaRo.Domain.Wyjatki;
+
 namespace OblaRo.Domain.Encje;
 
 public class SlotSceny
@@ -12,7 +14,7 @@ public class SlotSceny
     public static SlotSceny Utworz(Guid wydarzenieId, int numerSlotu)
     {
         if (numerSlotu < 1)
-            throw new Wyjatki.NieprawidlowyStanEncjiWyjatek("Numer slotu musi byc dodatni.");
+            throw new NieprawidlowyStanEncjiWyjatek("Numer slotu musi byc dodatni.");
         return new SlotSceny { Id = Guid.NewGuid(), WydarzenieId = RegulyEncji.WymaganeId(wydarzenieId, "wydarzenia"), NumerSlotu = numerSlotu };
     }
 

@@ -1,3 +1,5 @@
+using OblaRo.Domain.Wyjatki;
+
 namespace OblaRo.Domain.Encje;
 
 public class Utwor
@@ -13,7 +15,7 @@ public class Utwor
     public static Utwor Utworz(string tytul, string? wykonawca, string url, int czasTrwaniaMs)
     {
         if (czasTrwaniaMs <= 0)
-            throw new Wyjatki.NieprawidlowyStanEncjiWyjatek("Czas trwania utworu musi byc dodatni.");
+            throw new NieprawidlowyStanEncjiWyjatek("Czas trwania utworu musi byc dodatni.");
         return new Utwor
         {
             Id = Guid.NewGuid(),

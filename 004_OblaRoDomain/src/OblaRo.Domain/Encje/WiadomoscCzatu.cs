@@ -1,3 +1,5 @@
+using OblaRo.Domain.Wyjatki;
+
 namespace OblaRo.Domain.Encje;
 
 public class WiadomoscCzatu
@@ -17,7 +19,7 @@ public class WiadomoscCzatu
     {
         var sprawdzona = RegulyEncji.WymaganyTekst(tresc, 500, "Tresc wiadomosci");
         if (sprawdzona.IndexOfAny(['<', '>']) >= 0)
-            throw new Wyjatki.NieprawidlowyStanEncjiWyjatek("Tresc wiadomosci nie moze zawierac znakow < ani >.");
+            throw new NieprawidlowyStanEncjiWyjatek("Tresc wiadomosci nie moze zawierac znakow < ani >.");
 
         return new WiadomoscCzatu
         {
