@@ -1,3 +1,4 @@
+using System.Collections.Concurrent;
 using System.Net;
 using System.Net.Http.Json;
 using System.Text.Json;
@@ -10,6 +11,7 @@ using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging.Abstractions;
 using OblaRo.Application.Interfejsy;
 using OblaRo.Infrastructure.BazaDanych;
+using OblaRo.Infrastructure.LiveKit;
 
 namespace OblaRo.Tests.Integration;
 
@@ -18,6 +20,9 @@ public sealed class FabrykaApi : WebApplicationFactory<Program>
 {
     public const string HasloHosta = "HasloHosta1!";
     private readonly string _baza = $"Api-{Guid.NewGuid()}";
+
+    // Ciala zadan UpdateParticipant, ktore program wyslal do LiveKit.
+    public ConcurrentQueue<JsonElement> ZadaniaLiveKit { get; } = new();
 
     protected override void ConfigureWebHost(IWebHostBuilder builder)
     {
@@ -35,6 +40,8 @@ public sealed class FabrykaApi : WebApplicationFactory<Program>
         {
             uslugi.Remove(uslugi.Single(s => s.ServiceType == typeof(DbContextOptions<KontekstBazyDanych>)));
             uslugi.AddDbContext<KontekstBazyDanych>(opcje => opcje.UseInMemoryDatabase(_baza));
+            uslugi.AddHttpClient<ISerwisAdministracjiLiveKit, SerwisAdministracjiLiveKit>()
+                .ConfigurePrimaryHttpMessageHandler(() => new PrzechwytLiveKit(ZadaniaLiveKit));
         });
     }
 
@@ -78,5 +85,14 @@ public sealed class FabrykaApi : WebApplicationFactory<Program>
     {
         var wydarzenie = await Json(await host.PostAsJsonAsync("/api/host/wydarzenia", new { nazwa = "Impreza testowa" }));
         return wydarzenie.GetProperty("id").GetString()!;
+    }
+
+    private sealed class PrzechwytLiveKit(ConcurrentQueue<JsonElement> zadania) : HttpMessageHandler
+    {
+        protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage zadanie, CancellationToken token)
+        {
+            zadania.Enqueue(await zadanie.Content!.ReadFromJsonAsync<JsonElement>(token));
+            return new HttpResponseMessage(HttpStatusCode.OK);
+        }
     }
 }

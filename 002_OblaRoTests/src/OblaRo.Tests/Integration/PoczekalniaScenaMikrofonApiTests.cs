@@ -58,6 +58,9 @@ public class PoczekalniaScenaMikrofonApiTests : IClassFixture<FabrykaApi>
 
         var odmowa = await gosc.PostAsJsonAsync("/api/scena/token", new { uczestnikId = id, sekret = "zly-sekret" });
         Assert.Equal(HttpStatusCode.BadRequest, odmowa.StatusCode);
+
+        await Json(await host.DeleteAsync("/api/host/scena/sloty/1"));
+        Assert.False(_fabryka.ZadaniaLiveKit.Last().GetProperty("permission").GetProperty("canPublish").GetBoolean());
     }
 
     [Fact]

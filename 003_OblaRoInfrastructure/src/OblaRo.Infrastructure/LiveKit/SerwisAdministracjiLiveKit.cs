@@ -66,7 +66,7 @@ public class SerwisAdministracjiLiveKit : ISerwisAdministracjiLiveKit
                 ["permission"] = new Dictionary<string, object>
                 {
                     ["canSubscribe"] = true,
-                    ["canPublish"] = true,
+                    ["canPublish"] = zrodlaPublikacji.Length > 0,
                     ["canPublishData"] = true,
                     ["canPublishSources"] = zrodlaPublikacji
                 }
