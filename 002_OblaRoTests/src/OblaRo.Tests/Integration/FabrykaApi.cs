@@ -15,7 +15,7 @@ using OblaRo.Infrastructure.LiveKit;
 
 namespace OblaRo.Tests.Integration;
 
-// Program z wlasnym okablowaniem; podmieniona jest tylko baza (in-memory), konto hosta zasiewa SeedDanych.
+// Program z wlasnym okablowaniem; podmienione sa tylko baza (in-memory) i serwer LiveKit (PrzechwytLiveKit), konto hosta zasiewa SeedDanych.
 public sealed class FabrykaApi : WebApplicationFactory<Program>
 {
     public const string HasloHosta = "HasloHosta1!";
