@@ -39,8 +39,8 @@ app.MapPost("/twirp/livekit.RoomService/UpdateParticipant", async (HttpRequest z
     var identity = cialo.GetProperty("identity").GetString()!;
     var uprawnienie = cialo.GetProperty("permission").Clone();
     uprawnienia[(pokoj, identity)] = uprawnienie;
-    app.Logger.LogInformation("UpdateParticipant pokoj={Pokoj} identity={Identity} canPublishSources={Zrodla}",
-        pokoj, identity, uprawnienie.GetProperty("canPublishSources").GetRawText());
+    app.Logger.LogInformation("UpdateParticipant pokoj={Pokoj} identity={Identity} canPublish={MozePublikowac} canPublishSources={Zrodla}",
+        pokoj, identity, uprawnienie.GetProperty("canPublish").GetBoolean(), uprawnienie.GetProperty("canPublishSources").GetRawText());
 
     return Results.Json(new { identity, permission = uprawnienie });
 });
