@@ -91,11 +91,11 @@ public sealed class SerwisLogowania : ISerwisLogowania
 
         await _jednostkaPracy.ZapiszZmianyAsync(token);
 
-        var (token2, wygasaUtc) = _generatorTokenowJwt.Wygeneruj(uzytkownik);
+        var (tokenJwt, wygasaUtc) = _generatorTokenowJwt.Wygeneruj(uzytkownik);
         _logger.LogInformation("Uzytkownik {UzytkownikId} zalogowany pomyslnie.", uzytkownik.Id);
 
         return WynikOperacji<OdpowiedzLogowaniaDto>.Ok(
-            new OdpowiedzLogowaniaDto(token2, wygasaUtc, uzytkownik.Id, uzytkownik.Nick, uzytkownik.Rola));
+            new OdpowiedzLogowaniaDto(tokenJwt, wygasaUtc, uzytkownik.Id, uzytkownik.Nick, uzytkownik.Rola));
     }
 
     private static string ZbudujKomunikatBlokady(DateTime zablokowanyDoUtc, DateTime terazUtc)

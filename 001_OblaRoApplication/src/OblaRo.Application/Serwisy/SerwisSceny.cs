@@ -243,14 +243,14 @@ public sealed class SerwisSceny : ISerwisSceny
             return WynikOperacji<OdpowiedzTokenuLiveKitDto>.Niepowodzenie("Usluga LiveKit nie jest jeszcze skonfigurowana na serwerze.");
         }
 
-        string token2 = _serwisTokenowLiveKit.WygenerujToken(
+        string tokenSceny = _serwisTokenowLiveKit.WygenerujToken(
             uczestnik.LiveKitIdentity,
             uczestnik.Nick,
             RolaUzytkownika.Akceptujacy,
             _nazwaPokojuGlowna);
 
         _logger.LogInformation("Wydano token sceny glownej dla uczestnika {UczestnikId}.", uczestnik.Id);
-        return WynikOperacji<OdpowiedzTokenuLiveKitDto>.Ok(new OdpowiedzTokenuLiveKitDto(token2, _urlLiveKit));
+        return WynikOperacji<OdpowiedzTokenuLiveKitDto>.Ok(new OdpowiedzTokenuLiveKitDto(tokenSceny, _urlLiveKit));
     }
 
     private async Task<(UczestnikOczekujacy? uczestnik, string? blad)> ZweryfikujSekretAsync(Guid uczestnikId, string sekret, CancellationToken token)

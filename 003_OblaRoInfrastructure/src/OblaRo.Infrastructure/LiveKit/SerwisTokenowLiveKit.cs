@@ -84,7 +84,7 @@ public class SerwisTokenowLiveKit : ISerwisTokenowLiveKit
             uprawnienia["canPublishSources"] = zrodlaPublikacji;
         }
 
-        var wyplowPayload = new JwtPayload
+        var payload = new JwtPayload
         {
             ["iss"] = _ustawienia.ApiKey,
             ["sub"] = identity,
@@ -98,7 +98,7 @@ public class SerwisTokenowLiveKit : ISerwisTokenowLiveKit
         var klucz = new SymmetricSecurityKey(Encoding.UTF8.GetBytes(_ustawienia.ApiSecret));
         var poswiadczenia = new SigningCredentials(klucz, SecurityAlgorithms.HmacSha256);
 
-        var token = new JwtSecurityToken(new JwtHeader(poswiadczenia), wyplowPayload);
+        var token = new JwtSecurityToken(new JwtHeader(poswiadczenia), payload);
         return new JwtSecurityTokenHandler().WriteToken(token);
     }
 }

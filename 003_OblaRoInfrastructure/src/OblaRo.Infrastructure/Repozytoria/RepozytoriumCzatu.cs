@@ -29,13 +29,13 @@ public class RepozytoriumCzatu : IRepozytoriumCzatu
     public async Task<List<WiadomoscCzatu>> PobierzHistorieAsync(Guid wydarzenieId, int liczbaWiadomosci, CancellationToken token = default)
     {
         // Zwraca chronologicznie (od najstarszych) z najwyżej `liczbaWiadomosci` najnowszych wpisów.
-        var wiadomosciWyszukiwanie = await _kontekst.WiadomosciCzatu
+        var wiadomosci = await _kontekst.WiadomosciCzatu
             .Where(w => w.WydarzenieId == wydarzenieId && !w.Usunieta)
             .OrderByDescending(w => w.WyslanoUtc)
             .Take(liczbaWiadomosci)
             .ToListAsync(token);
-        wiadomosciWyszukiwanie.Reverse();
-        return wiadomosciWyszukiwanie;
+        wiadomosci.Reverse();
+        return wiadomosci;
     }
 
     public Task<WiadomoscCzatu?> ZnajdzWiadomoscPoIdAsync(Guid id, CancellationToken token = default)
