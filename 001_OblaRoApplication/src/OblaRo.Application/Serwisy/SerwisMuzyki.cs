@@ -9,7 +9,7 @@ using OblaRo.Domain.Wyjatki;
 namespace OblaRo.Application.Serwisy
 {
     /// <summary>
-    /// Implementacja biblioteki utworow, playlisty wydarzenia oraz sterowania odtwarzaniem (US-011/012/013/015/016/018, US-023).  W v1 odtwarzanie
+    /// Implementacja biblioteki utworow, playlisty wydarzenia oraz sterowania odtwarzaniem.  W v1 odtwarzanie
     /// jest zunifikowane per wydarzenie -- host steruje, cala widownia slyszy to samo. Do identyfikacji wydarzenia uzywane jest
     /// MVP-owe uproszczenie "ostatnie wydarzenie" (tak samo jak w <see cref="SerwisPoczekalni"/>).
     /// </summary>
@@ -142,7 +142,7 @@ namespace OblaRo.Application.Serwisy
         }
 
         /// <inheritdoc />
-        /// <remarks>Bez wydarzenia (US-022) zwracany jest pusty stan z domyslnymi wartosciami, bez zapisu do bazy.</remarks>
+        /// <remarks>Bez wydarzenia zwracany jest pusty stan z domyslnymi wartosciami, bez zapisu do bazy.</remarks>
         public async Task<WynikOperacji<StanMuzykiDto>> PobierzStanAsync(CancellationToken token = default)
         {
             Wydarzenie? wydarzenie = await _repozytoriumWydarzen.PobierzOstatnieAsync(token);
@@ -155,7 +155,7 @@ namespace OblaRo.Application.Serwisy
         }
 
         /// <inheritdoc />
-        /// <remarks>Trzy tryby (US-013): z <paramref name="utworId"/> -- od razu odtwarza podany utwor od poczatku (musi istniec); bez niego
+        /// <remarks>Trzy tryby: z <paramref name="utworId"/> -- od razu odtwarza podany utwor od poczatku (musi istniec); bez niego
         /// w stanie <see cref="StanOdtwarzania.Wstrzymany"/> -- wznowienie od miejsca zatrzymania; bez niego podczas odtwarzania -- stan bez zmian;
         /// w pozostalych stanach -- blad walidacji (nie ma czego odtworzyc).</remarks>
         public async Task<WynikOperacji<StanMuzykiDto>> OdtworzAsync(Guid? utworId = null, CancellationToken token = default)
@@ -293,9 +293,9 @@ namespace OblaRo.Application.Serwisy
                     continue;
                 }
 
-                bool odtwarzanyTerazNaHosta = wydarzenie.UtworId is { } idHosta && idHosta == pozycja.UtworId;
+                bool czyAktualnieGrana = wydarzenie.UtworId is { } biezacyUtworId && biezacyUtworId == pozycja.UtworId;
 
-                dto.Add(new PozycjaPlaylistyDto(pozycja.Id, pozycja.Kolejnosc, MapujUtwor(utwor), odtwarzanyTerazNaHosta));
+                dto.Add(new PozycjaPlaylistyDto(pozycja.Id, pozycja.Kolejnosc, MapujUtwor(utwor), czyAktualnieGrana));
             }
 
             return WynikOperacji<List<PozycjaPlaylistyDto>>.Ok(dto);

@@ -9,7 +9,7 @@ using OblaRo.Domain.Wyjatki;
 namespace OblaRo.Application.Serwisy
 {
     /// <summary>
-    /// Implementacja poczekalni (US-003, US-004, US-005, US-024).  Do identyfikacji wydarzenia — patrz komentarz przy
+    /// Implementacja poczekalni.  Do identyfikacji wydarzenia — patrz komentarz przy
     /// <see cref="IRepozytoriumWydarzen.PobierzOstatnieAsync"/> (uproszczenie MVP "jedno wydarzenie").
     /// </summary>
     public sealed class SerwisPoczekalni : ISerwisPoczekalni
@@ -70,7 +70,7 @@ namespace OblaRo.Application.Serwisy
                 return WynikOperacji<OdpowiedzDolaczeniaDto>.Niepowodzenie("Usluga LiveKit nie jest jeszcze skonfigurowana na serwerze.");
             }
 
-            // Sekret sesji (US-024): jawna wartosc trafia tylko do uczestnika, w bazie zapisywany jest jej skrot.
+            // Sekret sesji: jawna wartosc trafia tylko do uczestnika, w bazie zapisywany jest jej skrot.
             string sekretJawny = _uslugaHaszowaniaSekretowSesji.WygenerujSekret();
             uczestnik.UstawSekretSesji(_uslugaHaszowaniaSekretowSesji.Haszuj(uczestnik, sekretJawny));
 
