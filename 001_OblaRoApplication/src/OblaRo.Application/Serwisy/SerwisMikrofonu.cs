@@ -1,6 +1,7 @@
 using Microsoft.Extensions.Logging;
 using OblaRo.Application.DTO;
 using OblaRo.Application.Interfejsy;
+using OblaRo.Domain.Encje;
 using OblaRo.Domain.Enumy;
 
 namespace OblaRo.Application.Serwisy;
@@ -8,6 +9,7 @@ namespace OblaRo.Application.Serwisy;
 public sealed class SerwisMikrofonu : ISerwisMikrofonu
 {
     private const string BladBrakWydarzenia = "Brak aktywnego wydarzenia, sprobuj pozniej.";
+    private const int MaksymalnyCzasSekundy = 300;
 
     private readonly IRepozytoriumWydarzen _repozytoriumWydarzen;
     private readonly IRepozytoriumPoczekalni _repozytoriumPoczekalni;
@@ -51,8 +53,8 @@ public sealed class SerwisMikrofonu : ISerwisMikrofonu
     public async Task<WynikOperacji<StanMikrofonuDto>> PrzyznajAsync(
         Guid uczestnikId, int czasSekundy, string przyznalHostNick, CancellationToken token = default)
     {
-        if (czasSekundy is <= 0 or > 300)
-            return WynikOperacji<StanMikrofonuDto>.Niepowodzenie($"Czas przyznania mikrofonu musi byc miedzy 1 a {300} sekund.");
+        if (czasSekundy is <= 0 or > MaksymalnyCzasSekundy)
+            return WynikOperacji<StanMikrofonuDto>.Niepowodzenie($"Czas przyznania mikrofonu musi byc miedzy 1 a {MaksymalnyCzasSekundy} sekund.");
 
         var wydarzenie = await _repozytoriumWydarzen.PobierzOstatnieAsync(token);
         if (wydarzenie is null)
@@ -69,7 +71,7 @@ public sealed class SerwisMikrofonu : ISerwisMikrofonu
             return WynikOperacji<StanMikrofonuDto>.Niepowodzenie("Mikrofon jest juz przyznany innemu uczestnikowi -- najpierw go przerwij.");
 
         wydarzenie.PrzyznajMikrofon(uczestnikId, czasSekundy);
-        var wpisHistorii = OblaRo.Domain.Encje.HistoriaMikrofonu.Rozpocznij(
+        var wpisHistorii = HistoriaMikrofonu.Rozpocznij(
             wydarzenie.Id, uczestnikId, czasSekundy, przyznalHostNick);
         _repozytoriumHistoriiMikrofonu.Dodaj(wpisHistorii);
         await _jednostkaPracy.ZapiszZmianyAsync(token);
@@ -116,7 +118,7 @@ public sealed class SerwisMikrofonu : ISerwisMikrofonu
     }
 
     private async Task<StanMikrofonuDto> OdbierzWewnetrznieAsync(
-        OblaRo.Domain.Encje.Wydarzenie wydarzenie, Guid uczestnikId, CancellationToken token)
+        Wydarzenie wydarzenie, Guid uczestnikId, CancellationToken token)
     {
         var uczestnik = await _repozytoriumPoczekalni.ZnajdzPoIdAsync(uczestnikId, token);
         var slot = await _repozytoriumSceny.ZnajdzPoUczestnikuAsync(wydarzenie.Id, uczestnikId, token);
