@@ -8,7 +8,7 @@ namespace OblaRo.Tests.Integration
 {
     // WebApplicationFactory hostuje apke w pamieci (bez serwera sieciowego) — testuje
     // prawdziwy middleware bezpieczenstwa + routing, ale kontekst bazy podmieniamy
-    // na in-memory zeby nie zalezec od SQL Servera podczas prostego testu odpowiedzi.
+    // na in-memory zeby nie zalezec od PostgreSQL podczas prostego testu odpowiedzi.
     public class NaglowkiBezpieczenstwaTests : IClassFixture<WebApplicationFactory<Program>>
     {
         private readonly WebApplicationFactory<Program> _fabryka;

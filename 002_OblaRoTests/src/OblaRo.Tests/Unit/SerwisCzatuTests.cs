@@ -33,7 +33,7 @@ public class SerwisCzatuTests
 
     private async Task<UczestnikCzatu> DolaczUczestnikaAsync(string nick = "Gosc")
     {
-        WynikOperacji<Application.DTO.OdpowiedzDolaczeniaDoCzatuDto> wynik = await _serwis.DolaczAsync(new DolaczDoCzatuKomenda(nick));
+        WynikOperacji<OdpowiedzDolaczeniaDoCzatuDto> wynik = await _serwis.DolaczAsync(new DolaczDoCzatuKomenda(nick));
         Assert.True(wynik.Sukces);
         return _repozytoriumCzatu.Uczestnicy.Single(u => u.Id == wynik.Dane!.UczestnikCzatuId);
     }
@@ -41,7 +41,7 @@ public class SerwisCzatuTests
     [Fact]
     public async Task DolaczAsync_BrakWydarzenia_ZwracaNiepowodzenie()
     {
-        WynikOperacji<Application.DTO.OdpowiedzDolaczeniaDoCzatuDto> wynik = await _serwis.DolaczAsync(new DolaczDoCzatuKomenda("Ala"));
+        WynikOperacji<OdpowiedzDolaczeniaDoCzatuDto> wynik = await _serwis.DolaczAsync(new DolaczDoCzatuKomenda("Ala"));
 
         Assert.False(wynik.Sukces);
     }
@@ -51,7 +51,7 @@ public class SerwisCzatuTests
     {
         DodajWydarzenie();
 
-        WynikOperacji<Application.DTO.OdpowiedzDolaczeniaDoCzatuDto> wynik = await _serwis.DolaczAsync(new DolaczDoCzatuKomenda("Ala"));
+        WynikOperacji<OdpowiedzDolaczeniaDoCzatuDto> wynik = await _serwis.DolaczAsync(new DolaczDoCzatuKomenda("Ala"));
 
         Assert.True(wynik.Sukces);
         Assert.NotEqual(Guid.Empty, wynik.Dane!.UczestnikCzatuId);
@@ -64,7 +64,7 @@ public class SerwisCzatuTests
         DodajWydarzenie();
         UczestnikCzatu uczestnik = await DolaczUczestnikaAsync();
 
-        WynikOperacji<Application.DTO.WiadomoscCzatuHostaDto> wynik = await _serwis.WyslijWiadomoscAsync(
+        WynikOperacji<WiadomoscCzatuHostaDto> wynik = await _serwis.WyslijWiadomoscAsync(
             new WyslijWiadomoscKomenda(uczestnik.Id, "   "));
 
         Assert.False(wynik.Sukces);
@@ -78,7 +78,7 @@ public class SerwisCzatuTests
         UczestnikCzatu uczestnik = await DolaczUczestnikaAsync();
         string zaDluga = new('a', 501);
 
-        WynikOperacji<Application.DTO.WiadomoscCzatuHostaDto> wynik = await _serwis.WyslijWiadomoscAsync(
+        WynikOperacji<WiadomoscCzatuHostaDto> wynik = await _serwis.WyslijWiadomoscAsync(
             new WyslijWiadomoscKomenda(uczestnik.Id, zaDluga));
 
         Assert.False(wynik.Sukces);
@@ -94,7 +94,7 @@ public class SerwisCzatuTests
         DodajWydarzenie();
         UczestnikCzatu uczestnik = await DolaczUczestnikaAsync();
 
-        WynikOperacji<Application.DTO.WiadomoscCzatuHostaDto> wynik = await _serwis.WyslijWiadomoscAsync(
+        WynikOperacji<WiadomoscCzatuHostaDto> wynik = await _serwis.WyslijWiadomoscAsync(
             new WyslijWiadomoscKomenda(uczestnik.Id, tresc));
 
         Assert.False(wynik.Sukces);
@@ -107,7 +107,7 @@ public class SerwisCzatuTests
         DodajWydarzenie();
         UczestnikCzatu uczestnik = await DolaczUczestnikaAsync("Bartek");
 
-        WynikOperacji<Application.DTO.WiadomoscCzatuHostaDto> wynik = await _serwis.WyslijWiadomoscAsync(
+        WynikOperacji<WiadomoscCzatuHostaDto> wynik = await _serwis.WyslijWiadomoscAsync(
             new WyslijWiadomoscKomenda(uczestnik.Id, "Czesc wszystkim!"));
 
         Assert.True(wynik.Sukces);
@@ -122,7 +122,7 @@ public class SerwisCzatuTests
         DodajWydarzenie();
         UczestnikCzatu uczestnik = await DolaczUczestnikaAsync("Bartek");
 
-        WynikOperacji<Application.DTO.WiadomoscCzatuHostaDto> wynik = await _serwis.WyslijWiadomoscAsync(
+        WynikOperacji<WiadomoscCzatuHostaDto> wynik = await _serwis.WyslijWiadomoscAsync(
             new WyslijWiadomoscKomenda(uczestnik.Id, "Czesc!"));
 
         Assert.True(wynik.Sukces);
@@ -136,7 +136,7 @@ public class SerwisCzatuTests
         UczestnikCzatu uczestnik = await DolaczUczestnikaAsync("Bartek");
         await _serwis.WyslijWiadomoscAsync(new WyslijWiadomoscKomenda(uczestnik.Id, "Czesc!"));
 
-        WynikOperacji<List<Application.DTO.WiadomoscCzatuHostaDto>> wynik = await _serwis.PobierzHistorieDlaHostaAsync();
+        WynikOperacji<List<WiadomoscCzatuHostaDto>> wynik = await _serwis.PobierzHistorieDlaHostaAsync();
 
         Assert.True(wynik.Sukces);
         Assert.Single(wynik.Dane!);
@@ -150,7 +150,7 @@ public class SerwisCzatuTests
         UczestnikCzatu uczestnik = await DolaczUczestnikaAsync();
         await _serwis.WyciszAsync(uczestnik.Id);
 
-        WynikOperacji<Application.DTO.WiadomoscCzatuHostaDto> wynik = await _serwis.WyslijWiadomoscAsync(
+        WynikOperacji<WiadomoscCzatuHostaDto> wynik = await _serwis.WyslijWiadomoscAsync(
             new WyslijWiadomoscKomenda(uczestnik.Id, "Czesc"));
 
         Assert.False(wynik.Sukces);
@@ -165,7 +165,7 @@ public class SerwisCzatuTests
         await _serwis.WyciszAsync(uczestnik.Id);
         await _serwis.OdciszAsync(uczestnik.Id);
 
-        WynikOperacji<Application.DTO.WiadomoscCzatuHostaDto> wynik = await _serwis.WyslijWiadomoscAsync(
+        WynikOperacji<WiadomoscCzatuHostaDto> wynik = await _serwis.WyslijWiadomoscAsync(
             new WyslijWiadomoscKomenda(uczestnik.Id, "Czesc"));
 
         Assert.True(wynik.Sukces);
@@ -178,7 +178,7 @@ public class SerwisCzatuTests
         UczestnikCzatu uczestnik = await DolaczUczestnikaAsync();
         await _serwis.ZbanujAsync(uczestnik.Id);
 
-        WynikOperacji<Application.DTO.WiadomoscCzatuHostaDto> wynik = await _serwis.WyslijWiadomoscAsync(
+        WynikOperacji<WiadomoscCzatuHostaDto> wynik = await _serwis.WyslijWiadomoscAsync(
             new WyslijWiadomoscKomenda(uczestnik.Id, "Czesc"));
 
         Assert.False(wynik.Sukces);
@@ -190,7 +190,7 @@ public class SerwisCzatuTests
     {
         DodajWydarzenie();
 
-        WynikOperacji<Application.DTO.WiadomoscCzatuHostaDto> wynik = await _serwis.WyslijWiadomoscAsync(
+        WynikOperacji<WiadomoscCzatuHostaDto> wynik = await _serwis.WyslijWiadomoscAsync(
             new WyslijWiadomoscKomenda(Guid.NewGuid(), "Czesc"));
 
         Assert.False(wynik.Sukces);
@@ -202,18 +202,18 @@ public class SerwisCzatuTests
         DodajWydarzenie();
         UczestnikCzatu uczestnik = await DolaczUczestnikaAsync();
 
-        WynikOperacji<Application.DTO.WiadomoscCzatuHostaDto> pierwszy = await _serwis.WyslijWiadomoscAsync(
+        WynikOperacji<WiadomoscCzatuHostaDto> pierwszy = await _serwis.WyslijWiadomoscAsync(
             new WyslijWiadomoscKomenda(uczestnik.Id, "Pierwsza"));
         Assert.True(pierwszy.Sukces);
 
-        WynikOperacji<Application.DTO.WiadomoscCzatuHostaDto> zaSzybko = await _serwis.WyslijWiadomoscAsync(
+        WynikOperacji<WiadomoscCzatuHostaDto> zaSzybko = await _serwis.WyslijWiadomoscAsync(
             new WyslijWiadomoscKomenda(uczestnik.Id, "Druga za szybko"));
         Assert.False(zaSzybko.Sukces);
         Assert.Single(_repozytoriumCzatu.Wiadomosci);
 
         Thread.Sleep(2100);
 
-        WynikOperacji<Application.DTO.WiadomoscCzatuHostaDto> poOdczekaniu = await _serwis.WyslijWiadomoscAsync(
+        WynikOperacji<WiadomoscCzatuHostaDto> poOdczekaniu = await _serwis.WyslijWiadomoscAsync(
             new WyslijWiadomoscKomenda(uczestnik.Id, "Po odczekaniu"));
         Assert.True(poOdczekaniu.Sukces);
         Assert.Equal(2, _repozytoriumCzatu.Wiadomosci.Count);
@@ -226,11 +226,11 @@ public class SerwisCzatuTests
         UczestnikCzatu pierwszy = await DolaczUczestnikaAsync("Pierwszy");
         UczestnikCzatu drugi = await DolaczUczestnikaAsync("Drugi");
 
-        WynikOperacji<Application.DTO.WiadomoscCzatuHostaDto> wynik1 = await _serwis.WyslijWiadomoscAsync(
+        WynikOperacji<WiadomoscCzatuHostaDto> wynik1 = await _serwis.WyslijWiadomoscAsync(
             new WyslijWiadomoscKomenda(pierwszy.Id, "Czesc"));
         Assert.True(wynik1.Sukces);
 
-        WynikOperacji<Application.DTO.WiadomoscCzatuHostaDto> wynik2 = await _serwis.WyslijWiadomoscAsync(
+        WynikOperacji<WiadomoscCzatuHostaDto> wynik2 = await _serwis.WyslijWiadomoscAsync(
             new WyslijWiadomoscKomenda(drugi.Id, "Czesc"));
         Assert.True(wynik2.Sukces);
     }
@@ -238,7 +238,7 @@ public class SerwisCzatuTests
     [Fact]
     public async Task PobierzHistorieAsync_BrakWydarzenia_ZwracaPustaListe()
     {
-        WynikOperacji<List<Application.DTO.WiadomoscCzatuDto>> wynik = await _serwis.PobierzHistorieAsync();
+        WynikOperacji<List<WiadomoscCzatuDto>> wynik = await _serwis.PobierzHistorieAsync();
 
         Assert.True(wynik.Sukces);
         Assert.Empty(wynik.Dane!);
@@ -249,13 +249,13 @@ public class SerwisCzatuTests
     {
         DodajWydarzenie();
         UczestnikCzatu uczestnik = await DolaczUczestnikaAsync();
-        WynikOperacji<Application.DTO.WiadomoscCzatuHostaDto> wiadomosc = await _serwis.WyslijWiadomoscAsync(
+        WynikOperacji<WiadomoscCzatuHostaDto> wiadomosc = await _serwis.WyslijWiadomoscAsync(
             new WyslijWiadomoscKomenda(uczestnik.Id, "Do usuniecia"));
         Assert.True(wiadomosc.Sukces);
 
         await _serwis.UsunWiadomoscAsync(wiadomosc.Dane!.Id);
 
-        WynikOperacji<List<Application.DTO.WiadomoscCzatuDto>> historia = await _serwis.PobierzHistorieAsync();
+        WynikOperacji<List<WiadomoscCzatuDto>> historia = await _serwis.PobierzHistorieAsync();
 
         Assert.True(historia.Sukces);
         Assert.Empty(historia.Dane!);
@@ -270,7 +270,7 @@ public class SerwisCzatuTests
         Thread.Sleep(2100);
         await _serwis.WyslijWiadomoscAsync(new WyslijWiadomoscKomenda(uczestnik.Id, "Druga"));
 
-        WynikOperacji<List<Application.DTO.WiadomoscCzatuDto>> historia = await _serwis.PobierzHistorieAsync();
+        WynikOperacji<List<WiadomoscCzatuDto>> historia = await _serwis.PobierzHistorieAsync();
 
         Assert.True(historia.Sukces);
         Assert.Equal(2, historia.Dane!.Count);

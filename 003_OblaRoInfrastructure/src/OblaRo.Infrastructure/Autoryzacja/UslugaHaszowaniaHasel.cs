@@ -8,7 +8,7 @@ namespace OblaRo.Infrastructure.Autoryzacja;
 /// Password hashing with `Microsoft.AspNetCore.Identity.PasswordHasher` (PBKDF2 with a
 /// unique per-password salt encoded in the hash string). Clear text never leaves this
 /// class; the Application layer only sees the opaque hash string. `Weryfikuj` returns
-/// `Niepowodzenie` on a wrong password; this class does not count failed attempts.
+/// `Niepoprawne` on a wrong password; this class does not count failed attempts.
 /// </summary>
 public class UslugaHaszowaniaHasel : IUslugaHaszowaniaHasel
 {
