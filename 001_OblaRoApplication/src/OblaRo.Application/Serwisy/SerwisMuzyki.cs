@@ -251,17 +251,19 @@ namespace OblaRo.Application.Serwisy
             }
 
             int indeksBiezacego = wydarzenie.UtworId is { } biezacyUtworId
-                ? playlista.FindIndex(p => p.UtworId == biezacyUtworId)
+                ? playlista.FindIndex(p => p.Id == wydarzenie.PozycjaPlaylistyId) is var indeksPozycji and >= 0
+                    ? indeksPozycji
+                    : playlista.FindIndex(p => p.UtworId == biezacyUtworId)
                 : -1;
 
             if (indeksBiezacego == -1)
             {
                 // Brak biezacego utworu w kolejce -- zaczynamy od pierwszej pozycji zamiast zwracac blad.
-                wydarzenie.OdtworzOd(playlista[0].UtworId, 0);
+                wydarzenie.OdtworzOd(playlista[0].UtworId, 0, playlista[0].Id);
             }
             else if (indeksBiezacego + krok is var nowyIndeks and >= 0 && nowyIndeks < playlista.Count)
             {
-                wydarzenie.OdtworzOd(playlista[nowyIndeks].UtworId, 0);
+                wydarzenie.OdtworzOd(playlista[nowyIndeks].UtworId, 0, playlista[nowyIndeks].Id);
             }
             else
             {
@@ -293,7 +295,9 @@ namespace OblaRo.Application.Serwisy
                     continue;
                 }
 
-                bool czyAktualnieGrana = wydarzenie.UtworId is { } biezacyUtworId && biezacyUtworId == pozycja.UtworId;
+                bool czyAktualnieGrana = wydarzenie.PozycjaPlaylistyId is { } biezacaPozycjaId
+                    ? biezacaPozycjaId == pozycja.Id
+                    : wydarzenie.UtworId is { } biezacyUtworId && biezacyUtworId == pozycja.UtworId;
 
                 dto.Add(new PozycjaPlaylistyDto(pozycja.Id, pozycja.Kolejnosc, MapujUtwor(utwor), czyAktualnieGrana));
             }

@@ -46,6 +46,10 @@ public class MuzykaCzatApiTests : IClassFixture<FabrykaApi>
         Assert.Equal("Wstrzymany", (await Stan()).GetProperty("stan").GetString());
         await Json(await host.PostAsync("/api/host/muzyka/nastepny", null));
         Assert.Equal(drugi, (await Stan()).GetProperty("utworId").GetString());
+        await Json(await host.PostAsJsonAsync("/api/host/muzyka/playlista", new { utworId = pierwszy }));
+        await Json(await host.PostAsync("/api/host/muzyka/nastepny", null));
+        await Json(await host.PostAsync("/api/host/muzyka/nastepny", null));
+        Assert.Equal("Zatrzymany", (await Stan()).GetProperty("stan").GetString()); // A, B, A: po drugim A koniec kolejki
         await Json(await host.PutAsJsonAsync("/api/host/muzyka/glosnosc", new { wartosc = 0.3f }));
         Assert.Equal(0.3f, (await Stan()).GetProperty("glosnoscMaster").GetSingle());
 

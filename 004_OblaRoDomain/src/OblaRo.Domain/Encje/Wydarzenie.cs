@@ -12,6 +12,7 @@ public class Wydarzenie
     public UkladSceny UkladSceny { get; private set; }
 
     public Guid? UtworId { get; private set; }
+    public Guid? PozycjaPlaylistyId { get; private set; }
     public DateTime? CzasStartuUtc { get; private set; }
     public int PozycjaStartowaMs { get; private set; }
     public StanOdtwarzania StanOdtwarzania { get; private set; }
@@ -53,13 +54,14 @@ public class Wydarzenie
         AktywnyMikrofonKoniecUtc = null;
     }
 
-    public void OdtworzOd(Guid utworId, int pozycjaMs)
+    public void OdtworzOd(Guid utworId, int pozycjaMs, Guid? pozycjaPlaylistyId = null)
     {
         RegulyEncji.WymaganeId(utworId, "utworu");
         if (pozycjaMs < 0)
             throw new NieprawidlowyStanEncjiWyjatek("Pozycja startowa nie moze byc ujemna.");
 
         UtworId = utworId;
+        PozycjaPlaylistyId = pozycjaPlaylistyId;
         PozycjaStartowaMs = pozycjaMs;
         CzasStartuUtc = DateTime.UtcNow;
         StanOdtwarzania = StanOdtwarzania.Odtwarza;
@@ -89,6 +91,7 @@ public class Wydarzenie
     public void Zatrzymaj()
     {
         UtworId = null;
+        PozycjaPlaylistyId = null;
         CzasStartuUtc = null;
         PozycjaStartowaMs = 0;
         StanOdtwarzania = StanOdtwarzania.Zatrzymany;

@@ -24,6 +24,7 @@ public class WydarzenieKonfiguracja : IEntityTypeConfiguration<Wydarzenie>
         budowniczy.Property(w => w.UkladSceny).IsRequired().HasConversion<string>().HasMaxLength(32)
             .HasDefaultValue(UkladSceny.Grid4);
         budowniczy.Property(w => w.UtworId);
+        budowniczy.Property(w => w.PozycjaPlaylistyId);
         budowniczy.Property(w => w.CzasStartuUtc);
         budowniczy.Property(w => w.PozycjaStartowaMs).IsRequired().HasDefaultValue(0);
         budowniczy.Property(w => w.StanOdtwarzania).IsRequired().HasConversion<string>().HasMaxLength(16)

@@ -325,6 +325,9 @@ namespace OblaRo.Infrastructure.BazaDanych.Migracje
                         .HasMaxLength(200)
                         .HasColumnType("character varying(200)");
 
+                    b.Property<Guid?>("PozycjaPlaylistyId")
+                        .HasColumnType("uuid");
+
                     b.Property<int>("PozycjaStartowaMs")
                         .ValueGeneratedOnAdd()
                         .HasDefaultValue(0)
