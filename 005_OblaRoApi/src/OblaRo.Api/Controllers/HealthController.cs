@@ -35,6 +35,7 @@ public sealed class HealthController : ControllerBase
             dostepna = false;
         }
         stoper.Stop();
+        using Process proces = Process.GetCurrentProcess();
 
         return Ok(new
         {
@@ -43,7 +44,7 @@ public sealed class HealthController : ControllerBase
             czasUtc = DateTime.UtcNow,
             baza = new { dostepna, status = dostepna ? "OK" : "niedostepna", czasOdpowiedziMs = stoper.ElapsedMilliseconds },
             signalR = new { polaczeniaOtwarte = _licznik.LiczbaPolaczenOgolem },
-            uptime = new { sekundy = (DateTime.Now - Process.GetCurrentProcess().StartTime).TotalSeconds }
+            uptime = new { sekundy = (DateTime.Now - proces.StartTime).TotalSeconds }
         });
     }
 }
